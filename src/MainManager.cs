@@ -32,6 +32,9 @@ public class MainManager : MonoBehaviour
 
     public AccountManager accountManager;
 
+    //Update server
+    public string updateServer = "https://updates.example/SchoolApp/";
+
     private void Awake()
     {
         //Check for updates
@@ -123,17 +126,17 @@ public class MainManager : MonoBehaviour
     {
         using (var client = new WebClient())
         {
-            client.DownloadFile("https://updates.example/SchoolApp/Data/version.txt", Application.dataPath + "/version.txt");
+            client.DownloadFile(updateServer + "Data/version.txt", Application.dataPath + "/version.txt");
 
             string[] application_version = Application.version.Split(Convert.ToChar(" "));
-            string[] online_version = File.ReadAllText(Application.dataPath + @"\version.txt").Split(Convert.ToChar(" "));
+            string[] online_version = File.ReadAllText(Application.dataPath + "/version.txt").Split(Convert.ToChar(" "));
 
 
             for (int i = 0; i < application_version.Length; i++)
             {
                 if (int.Parse(application_version[i]) < int.Parse(online_version[i]))
                 {
-                    client.DownloadFile("https://updates.example/SchoolApp/archive/refs/heads/Data.zip", Application.dataPath.Replace("SchoolApp-Data", null));
+                    client.DownloadFile(updateServer + "archive/refs/heads/Data.zip", Application.dataPath.Replace("SchoolApp-Data", null));
                     break;
                 }
             }

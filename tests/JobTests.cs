@@ -1,0 +1,116 @@
+// One short test a job of ../shared/PROJECT.md, through the start's own scene. The engine's state is static,
+// so the tests run one at a time.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class JobTests
+{
+    // A scene on a data folder of its own, its update check served from a folder through a file: address.
+    static Scene Start(string config = null, string servedVersion = Scene.Version)
+    {
+        string root = Directory.CreateTempSubdirectory().FullName;
+        string dataPath = Path.Combine(root, "SchoolApp-Data", "Data");
+        Directory.CreateDirectory(dataPath);
+        Directory.CreateDirectory(Path.Combine(root, "updates", "Data"));
+        Directory.CreateDirectory(Path.Combine(root, "updates", "archive", "refs", "heads"));
+        File.WriteAllText(Path.Combine(root, "updates", "Data", "version.txt"), servedVersion);
+        File.WriteAllText(Path.Combine(root, "updates", "archive", "refs", "heads", "Data.zip"), "archive");
+        if (config != null)
+            File.WriteAllText(Path.Combine(dataPath, "config.json"), config);
+        var scene = new Scene(new Uri(Path.Combine(root, "updates")).AbsoluteUri + "/", dataPath);
+        scene.Load();
+        return scene;
+    }
+
+    static string Config(int permission, bool fullScreen) =>
+        $"{{\"username\":\"Max\",\"permissionState\":{permission},\"appearance\":0,\"klasse\":\"5a\",\"language\":0,\"fullScreen\":{(fullScreen ? "true" : "false")},\"autoStart\":false}}";
+
+    [Fact]
+    public void UpdateCheckDownloadsTheArchiveOnlyWhenTheServedVersionIsNewer()
+    {
+        Start(servedVersion: "1 0 1");
+        string archive = Application.dataPath.Replace("SchoolApp-Data", null);
+        Assert.Equal("archive", File.ReadAllText(archive));
+
+        Start(servedVersion: Scene.Version);
+        Assert.False(File.Exists(Application.dataPath.Replace("SchoolApp-Data", null)));
+        Assert.Equal(Scene.Version, File.ReadAllText(Application.dataPath + "/version.txt"));
+    }
+
+    [Fact]
+    public async Task FirstStartShowsTheWelcomeScreenAndPlaysTheTitleFor3Seconds()
+    {
+        Scene scene = Start();
+        Assert.True(scene.Account.welcomeScreen.activeSelf);
+        Assert.False(scene.Main.mainMenuScreen.activeSelf);
+        Assert.False(scene.Account.bt_PermissionsBasic.enabled);
+        Assert.False(scene.Account.bt_lightmode.enabled);
+        Assert.Equal((960, 540, false), (Screen.width, Screen.height, Screen.fullScreen));
+        Assert.True(scene.Account.welcomeScreenTitleAnimator.GetBool("PlayAnimation"));
+        await Task.Delay(3500);
+        Assert.False(scene.Account.welcomeScreenTitleAnimator.GetBool("PlayAnimation"));
+    }
+
+    [Fact]
+    public void ReturningStartShowsTheMainMenuByPermissionAndFullScreen()
+    {
+        Scene scene = Start(Config(2, true));
+        Assert.True(scene.Main.mainMenuScreen.activeSelf);
+        Assert.False(scene.Main.welcomeScreen.activeSelf);
+        Assert.Equal("Max", scene.Main.txt_username.text);
+        Assert.True(scene.Main.bt_vertretungsplan.enabled && scene.Main.bt_schoolcalendar.enabled);
+        Assert.Equal("schoolcalendar_enabled", scene.Main.bt_schoolcalendar.image.sprite.name);
+        Assert.True(scene.Main.datetimeSubScreenScreen.activeSelf);
+        Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+
+        scene = Start(Config(1, false));
+        Assert.True(scene.Main.bt_vertretungsplan.enabled);
+        Assert.Equal("vertretungsplan_enabled", scene.Main.bt_vertretungsplan.image.sprite.name);
+        Assert.False(scene.Main.bt_schoolcalendar.enabled);
+        Assert.Equal("schoolcalendar_disabled", scene.Main.bt_schoolcalendar.image.sprite.name);
+        Assert.False(scene.Main.datetimeSubScreenScreen.activeSelf);
+        Assert.Equal((960, 540, false), (Screen.width, Screen.height, Screen.fullScreen));
+    }
+
+    [Fact]
+    public void ClockShowsTheTimeAndTheLongDate()
+    {
+        Scene scene = Start(Config(0, false));
+        Assert.Equal(DateTime.Now.ToShortTimeString() + "\n" + DateTime.Today.ToLongDateString(), scene.Main.txt_datetime.text);
+    }
+
+    [Fact]
+    public void TypedEventsDriveTheAnimators()
+    {
+        Scene scene = Start(Config(0, false));
+        Animator button = scene.Main.bt_vertretungsplan.gameObject.GetComponent<Animator>();
+        scene.Handle("UiAnimationManager MouseEnter MainManager.bt_vertretungsplan");
+        Assert.True(button.GetBool("MouseEnter"));
+        scene.Handle("UiAnimationManager MouseExit MainManager.bt_vertretungsplan");
+        Assert.False(button.GetBool("MouseEnter"));
+
+        Animator toggle = scene.Settings.toggle_Fullscreen.gameObject.GetComponent<Animator>();
+        bool wasOn = UiAnimationManager.ToggleFullscreen_Switch_is_on;
+        scene.Handle("UiAnimationManager ToggleFullscren_SwitchOn SettingsManager.toggle_Fullscreen");
+        Assert.Equal(!wasOn, toggle.GetBool("on"));
+        scene.Handle("UiAnimationManager ToggleFullscren_SwitchOn SettingsManager.toggle_Fullscreen");
+        Assert.Equal(wasOn, toggle.GetBool("on"));
+        Assert.Equal(wasOn, UiAnimationManager.ToggleFullscreen_Switch_is_on);
+    }
+
+    [Fact]
+    public void QuitEndsTheStart()
+    {
+        string dataPath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "SchoolApp-Data", "Data");
+        var start = Process.Start(new ProcessStartInfo("dotnet", ["Start.dll", "file:///nowhere/", dataPath]) { RedirectStandardInput = true, RedirectStandardOutput = true });
+        start.StandardInput.WriteLine("MainManager Quit");
+        Assert.True(start.WaitForExit(30000));
+        Assert.True(Directory.Exists(dataPath));
+    }
+}
