@@ -131,6 +131,9 @@ public class AccountManager : MonoBehaviour
 
         txt_error.text = "";
 
+        currentPermissionState = PermissionState.basic;
+        currentAppearanceMode = AppearanceMode.lightmode;
+
         bt_PermissionsBasic.enabled = false;
         bt_PermissionsSchool.enabled = true;
         bt_PermissionsClass.enabled = true;

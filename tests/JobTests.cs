@@ -86,6 +86,66 @@ public class JobTests
     }
 
     [Fact]
+    public void CreateAccountRefusesWrongPasswordsAndShortNamesThenWritesTheConfig()
+    {
+        Scene scene = Start();
+        AccountManager account = scene.Account;
+        account.SetUsername("Max");
+        account.SetPermissionState(2);
+        account.IF_PermissionsClassPassword.text = AccountManager.permissionSchoolPassword;
+        account.CreateAccount();
+        Assert.Equal("Falsches Passwort!", account.txt_error.text);
+        account.SetPermissionState(1);
+        account.IF_PermissionsSchoolPassword.text = "falsch";
+        account.CreateAccount();
+        Assert.Equal("Falsches Passwort!", account.txt_error.text);
+        account.IF_PermissionsSchoolPassword.text = AccountManager.permissionSchoolPassword;
+        account.SetUsername("M");
+        account.CreateAccount();
+        Assert.Equal("Benutzername zu kurz!", account.txt_error.text);
+        Assert.False(File.Exists(AccountManager.path()));
+        Assert.True(account.welcomeScreen.activeSelf);
+
+        account.SetUsername("Max");
+        account.SetAppearanceMode(1);
+        account.SetLanguage(1);
+        account.SetFullscreen();
+        account.SetAutostart();
+        account.IF_class.text = "5a";
+        account.CreateAccount();
+        AccountManager.AccountData data = AccountManager.GetJson();
+        Assert.Equal(("Max", 1, 1, "5a", AccountManager.Languages.english, true, true),
+            (data.username, data.permissionState, data.appearance, data.klasse, data.language, data.fullScreen, data.autoStart));
+        Assert.False(account.welcomeScreen.activeSelf);
+        Assert.True(account.mainMenuScreen.activeSelf);
+        Assert.Equal("Max", scene.Main.txt_username.text);
+        Assert.True(scene.Main.bt_vertretungsplan.enabled);
+        Assert.Equal("vertretungsplan_enabled", scene.Main.bt_vertretungsplan.image.sprite.name);
+    }
+
+    [Fact]
+    public void DeleteAccountShowsTheWelcomeScreenForABasicAccount()
+    {
+        Scene scene = Start();
+        AccountManager account = scene.Account;
+        account.SetUsername("Max");
+        account.SetPermissionState(2);
+        account.SetAppearanceMode(1);
+        account.IF_PermissionsClassPassword.text = AccountManager.permissionClasslPassword;
+        account.CreateAccount();
+        account.settingsScreen.SetActive(true);
+
+        account.DeleteAccount();
+        Assert.False(File.Exists(AccountManager.path()));
+        Assert.False(account.settingsScreen.activeSelf);
+        Assert.True(account.welcomeScreen.activeSelf);
+
+        account.SetUsername("Eva");
+        account.CreateAccount();
+        Assert.Equal((0, 0), (AccountManager.GetJson().permissionState, AccountManager.GetJson().appearance));
+    }
+
+    [Fact]
     public void TypedEventsDriveTheAnimators()
     {
         Scene scene = Start(Config(0, false));
