@@ -37,6 +37,7 @@ public class Scene
         Main.updateServer = updateServer;
         Main.accountManager = Settings.accountManager = Account;
         Account.mainManager = Main;
+        Settings.languageManager = Language;
 
         Main.mainMenuScreen = Account.mainMenuScreen = Settings.mainmenuScreen = Add("mainMenuScreen", 0);
         Main.txt_username = Add<TextMeshProUGUI>("txt_username");

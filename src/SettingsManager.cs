@@ -6,6 +6,7 @@ using UnityEngine.UI;
 public class SettingsManager : MonoBehaviour
 {
     public AccountManager accountManager;
+    public LanguageManager languageManager;
 
     //Screens
     public GameObject settingsScreen;
@@ -134,7 +135,6 @@ public class SettingsManager : MonoBehaviour
         mainmenuScreen.SetActive(true);
         settingsScreen.SetActive(false);
         accountManager.CreateJson(IF_Username.text, currentPermissionState, currentAppearanceMode, IF_Klasse.text, currentLanguage, currentlyFullscreen, currentlyAutoStart);
-        LanguageManager languageManager = new LanguageManager();
         languageManager.setLanguage(currentLanguage);
     }
 
@@ -142,6 +142,7 @@ public class SettingsManager : MonoBehaviour
     {
         //Get JSON
         AccountManager.AccountData _account = AccountManager.GetJson();
+        Awake();
 
         ScrollViewContent.localPosition = new Vector3(0, 0);
 

@@ -146,6 +146,64 @@ public class JobTests
     }
 
     [Fact]
+    public void OpenSettingsFillsTheScreenFromTheConfig()
+    {
+        Scene scene = Start(Config(0, true));
+        SettingsManager settings = scene.Settings;
+        settings.SetUpSettingsScreen();
+        Assert.Equal(("Max", "5a", true, false),
+            (settings.IF_Username.text, settings.IF_Klasse.text, settings.toggle_Fullscreen.isOn, settings.toggle_Autostart.isOn));
+        Assert.False(settings.bt_Permissions_Basic.enabled || settings.bt_Appearance_Light.enabled || settings.bt_Language_Deutsch.enabled);
+        Assert.True(settings.bt_Permissions_Class.enabled && settings.bt_Appearance_Dark.enabled && settings.bt_Language_English.enabled);
+        Assert.True(settings.IF_PermissionsSchoolPassword.enabled && settings.IF_PermissionsClassPassword.enabled);
+        Assert.Equal("", settings.IF_PermissionsSchoolPassword.text);
+
+        scene = Start(Config(2, false).Replace("\"appearance\":0", "\"appearance\":1").Replace("\"language\":0", "\"language\":1"));
+        settings = scene.Settings;
+        settings.SetUpSettingsScreen();
+        Assert.False(settings.bt_Permissions_Class.enabled || settings.bt_Appearance_Dark.enabled || settings.bt_Language_English.enabled);
+        Assert.True(settings.bt_Permissions_Basic.enabled && settings.bt_Appearance_Light.enabled && settings.bt_Language_Deutsch.enabled);
+        Assert.True(settings.txt_Password_Class.gameObject.activeSelf);
+        Assert.False(settings.txt_Password_School.gameObject.activeSelf || settings.IF_PermissionsClassPassword.enabled);
+        Assert.Equal(new Color(0, 0, 0, 0.196f), settings.IF_PermissionsClassPassword.image.color);
+    }
+
+    [Fact]
+    public void SaveSettingsChecksPermissionAndNameThenWritesAndSwitchesLanguage()
+    {
+        Scene scene = Start();
+        scene.Account.SetUsername("Max");
+        scene.Account.SetPermissionState(1);
+        scene.Account.IF_PermissionsSchoolPassword.text = AccountManager.permissionSchoolPassword;
+        scene.Account.CreateAccount();
+        SettingsManager settings = scene.Settings;
+        settings.SetUpSettingsScreen();
+        settings.SetPermissionState(2);
+        settings.SaveSettings();
+        Assert.Equal("Falsches Passwort", settings.txt_Error.text);
+        settings.SetUpSettingsScreen();
+        settings.IF_Username.text = "M";
+        settings.SaveSettings();
+        Assert.Equal("Dein Benutzername ist zu kurz", settings.txt_Error.text);
+
+        settings.IF_Username.text = "Moritz";
+        settings.SetLanguage(1);
+        settings.SetFullScreen(true);
+        settings.SaveSettings();
+        AccountManager.AccountData data = AccountManager.GetJson();
+        Assert.Equal(("Moritz", 1, AccountManager.Languages.english, true), (data.username, data.permissionState, data.language, data.fullScreen));
+        Assert.True(settings.mainmenuScreen.activeSelf);
+        Assert.False(settings.settingsScreen.activeSelf);
+        Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+        Assert.Equal(scene.Language.english, Array.ConvertAll(scene.Language.texts, text => text.text));
+
+        settings.SetUpSettingsScreen();
+        settings.SetPermissionState(2);
+        settings.SaveSettings();
+        Assert.Equal("Wrong Password", settings.txt_Error.text);
+    }
+
+    [Fact]
     public void TypedEventsDriveTheAnimators()
     {
         Scene scene = Start(Config(0, false));
