@@ -226,7 +226,7 @@ public class JobTests
     public void QuitEndsTheStart()
     {
         string dataPath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "SchoolApp-Data", "Data");
-        var start = Process.Start(new ProcessStartInfo("dotnet", ["Start.dll", "file:///nowhere/", dataPath]) { RedirectStandardInput = true, RedirectStandardOutput = true });
+        var start = Process.Start(new ProcessStartInfo("dotnet", [Path.Combine(AppContext.BaseDirectory, "Start.dll"), "file:///nowhere/", dataPath]) { RedirectStandardInput = true, RedirectStandardOutput = true });
         start.StandardInput.WriteLine("MainManager Quit");
         Assert.True(start.WaitForExit(30000));
         Assert.True(Directory.Exists(dataPath));
