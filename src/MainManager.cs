@@ -126,14 +126,26 @@ public class MainManager : MonoBehaviour
     {
         using (var client = new WebClient())
         {
-            client.DownloadFile(updateServer + "Data/version.txt", Application.dataPath + "/version.txt");
+            try
+            {
+                client.DownloadFile(updateServer + "Data/version.txt", Application.dataPath + "/version.txt");
+            }
+            catch (WebException)
+            {
+                //Server unreachable: start without updating
+                return;
+            }
 
             string[] application_version = Application.version.Split(Convert.ToChar(" "));
             string[] online_version = File.ReadAllText(Application.dataPath + "/version.txt").Split(Convert.ToChar(" "));
 
 
-            for (int i = 0; i < application_version.Length; i++)
+            for (int i = 0; i < application_version.Length && i < online_version.Length; i++)
             {
+                if (int.Parse(application_version[i]) > int.Parse(online_version[i]))
+                {
+                    break;
+                }
                 if (int.Parse(application_version[i]) < int.Parse(online_version[i]))
                 {
                     client.DownloadFile(updateServer + "archive/refs/heads/Data.zip", Application.dataPath.Replace("SchoolApp-Data", null));

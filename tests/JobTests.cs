@@ -41,6 +41,10 @@ public class JobTests
         Start(servedVersion: Scene.Version);
         Assert.False(File.Exists(Application.dataPath.Replace("SchoolApp-Data", null)));
         Assert.Equal(Scene.Version, File.ReadAllText(Application.dataPath + "/version.txt"));
+
+        var offline = new Scene("file:///nowhere/", Application.dataPath);
+        offline.Load();
+        Assert.True(offline.Account.welcomeScreen.activeSelf && !offline.Main.mainMenuScreen.activeSelf);
     }
 
     [Fact]
