@@ -9,7 +9,7 @@ public class LanguageManager : MonoBehaviour
 
     public void setLanguage(AccountManager.Languages language)
     {
-        if ((int)language == 0)
+        if (language == AccountManager.Languages.deutsch)
         {
             for (int i = 0; i < texts.Length; i++)
             {

@@ -225,7 +225,7 @@ public class SettingsManager : MonoBehaviour
         }
 
         //Set Language Button
-        if ((int)_account.language == 0)
+        if (_account.language == AccountManager.Languages.deutsch)
         {
             bt_Language_Deutsch.enabled = false;
         }
@@ -241,7 +241,7 @@ public class SettingsManager : MonoBehaviour
         {
             txt_Error.text = english;
         }
-        else if ((int)AccountManager.GetJson().language == 0)
+        else if (AccountManager.GetJson().language == AccountManager.Languages.deutsch)
         {
             txt_Error.text = deutsch;
         }
